@@ -1,0 +1,36 @@
+using System;
+using System.Data.SQLite;
+using Evritra.VantageService.Utilities;
+using GenericMessagingAddin.Services.Repositories.SQLite;
+
+namespace Evritra.Vantage.Installer.SQLite
+{
+    class WebAppNotificationTimeFixer
+    {
+        public static void MigrateMessageTimeFromSecondToMillisecond()
+        {
+            try
+            {
+                if (GenericMessagingAddinDatabase.GetInstance().IsDbFileExists)
+                {
+                    GenericMessagingAddinDatabase.GetInstance().InitializeConnection();
+
+                    using (var query1 = new SQLiteCommand(
+                        $@"UPDATE WebAppNotification SET 
+                                  TimeStamp = CAST(CAST(TimeStamp AS INTEGER) * 1000 AS TEXT), 
+                                  LastUpdateTime = CAST(CAST(LastUpdateTime AS INTEGER) * 1000 AS TEXT)")
+                    )
+                    {
+                        GenericMessagingAddinDatabase.GetInstance().ExecuteNonQuery(query1);
+                        LogUtil.Logger.Info("Message time migration from second to millisecond completed successfully.");
+                    }
+                    GenericMessagingAddinDatabase.GetInstance().CloseConnection();
+                }
+            }
+            catch (Exception ex)
+            {
+                LogUtil.Logger.Error($"An error occurred while migrating message time: {ex.Message}");
+            }
+        }
+    }
+}
