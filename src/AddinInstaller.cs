@@ -3,6 +3,7 @@ using Windows.ApplicationModel.AppService;
 using Windows.Foundation.Collections;
 using Evritra.Vantage.Addin;
 using Evritra.VantageService.Utilities;
+using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using System.ComponentModel.Composition;
 using System;
 using System.Threading.Tasks;

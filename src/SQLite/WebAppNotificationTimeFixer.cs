@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using Evritra.VantageService.Utilities;
+using LogUtil = Evritra.VantageService.Utilities.LogUtil;
 using GenericMessagingAddin.Services.Repositories.SQLite;
 
 namespace Evritra.Vantage.Installer.SQLite
