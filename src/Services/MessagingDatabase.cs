@@ -27,9 +27,9 @@ namespace Evritra.Vantage.Installer.Services
         private MessagingDatabase()
         {
             _dbPath = GetPathToDatabaseDir();
-            // Data Source is the db folder joined by a backslash to MessagingHistory.sqlite;
+            // Data Source is the db folder joined to MessagingHistory.sqlite;
             // Version = 3 selects the SQLite 3 format.
-            ConnectionString = @"Data Source = " + _dbPath + @"\" + DBNAME + @"; Version = 3;";
+            ConnectionString = @"Data Source = " + Path.Combine(_dbPath, DBNAME) + @"; Version = 3;";
             // The file must exist before InitializeConnection runs, because that method checks
             // IsDbFileExists and creates no connection when it is false.
             CreateDBfile();
@@ -145,7 +145,7 @@ namespace Evritra.Vantage.Installer.Services
         {
             return Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                $@"Evritra\Vantage\AddinData\GenericMessagingAddin", "db");
+                "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "db");
         }
 
         private void InitializeConnection()

@@ -202,7 +202,7 @@ namespace Evritra.Vantage.Installer.Services
         {
             var filePath = Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                @"Evritra\Vantage\AddinData\GenericMessagingAddin\Msgs\Digest\config.xml");
+                "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "Msgs", "Digest", "config.xml");
 
             if (!File.Exists(filePath))
             {

@@ -16,7 +16,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
         private GenericMessagingAddinDatabase()
         {
             _dbPath = GetPathToDatabaseDir();
-            ConnectionString = $"Data Source = {_dbPath}\\{DBNAME}; Version = 3;";
+            ConnectionString = $"Data Source = {Path.Combine(_dbPath, DBNAME)}; Version = 3;";
             IsDbFileExists = File.Exists(Path.Combine(_dbPath, DBNAME));
         }
 
@@ -86,7 +86,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
         {
             return Path.Combine(
                 System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                @"Evritra\Vantage\AddinData\GenericMessagingAddin\db\");
+                "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "db");
         }
     }
 }
