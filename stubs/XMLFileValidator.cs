@@ -20,7 +20,7 @@ namespace Evritra.CertificateValidation
         public TrustStatus GetTrustStatus(XmlDocument document)
         {
             var signatures = document.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
-            if (signatures.Count != 1)
+            if (signatures.Count == 0)
             {
                 return TrustStatus.NotTrusted;
             }
