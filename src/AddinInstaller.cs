@@ -36,7 +36,7 @@ namespace Evritra.Vantage.Installer
         {
             try
             {
-                var _connection = new AppServiceConnection();
+                using var _connection = new AppServiceConnection();
                 _connection.PackageFamilyName = "E046963F.EvritraCompanion_k1h2ywk1493x8";
                 _connection.AppServiceName = "MessageCenterService";
 
@@ -52,7 +52,6 @@ namespace Evritra.Vantage.Installer
                 request.Add("Command", "ClearBadges");
 
                 await _connection.SendMessageAsync(request);
-                _connection = null;
             }
             catch (Exception ex)
             {

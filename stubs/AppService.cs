@@ -17,7 +17,7 @@ namespace Windows.ApplicationModel.AppService
         AppUnavailable
     }
 
-    public class AppServiceConnection
+    public class AppServiceConnection : IDisposable
     {
         public static readonly ConcurrentDictionary<(string PackageFamilyName, string AppServiceName), Action<ValueSet>>
             Services = new ConcurrentDictionary<(string, string), Action<ValueSet>>();
@@ -38,6 +38,11 @@ namespace Windows.ApplicationModel.AppService
         public Task SendMessageAsync(ValueSet message)
         {
             return Task.Run(() => _service(message));
+        }
+
+        public void Dispose()
+        {
+            _service = null;
         }
     }
 }

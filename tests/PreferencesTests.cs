@@ -33,6 +33,9 @@ namespace Evritra.Vantage.Installer.Tests
 
             PreferencesManager.SetMessagingPreference(Request("store", ("news", Preference.NotSet)));
             Assert.Equal(new[] { "news|0", "offers|0" }, Rows("store"));
+
+            PreferencesManager.SetMessagingPreference(Request("STORE", ("offers", Preference.Enabled)));
+            Assert.Equal(new[] { "news|0", "offers|1" }, Rows("store"));
         }
 
         [Fact]
@@ -83,6 +86,7 @@ namespace Evritra.Vantage.Installer.Tests
             PreferencesManager.SetMessagingPreference(null);
             PreferencesManager.SetMessagingPreference(Request("", ("news", Preference.Enabled)));
             PreferencesManager.SetMessagingPreference(Request("incomplete"));
+            PreferencesManager.SetMessagingPreference(new MessagingPreferenceSetRequest { AppId = "incomplete" });
 
             Assert.Empty(Rows(""));
             Assert.Empty(Rows("incomplete"));

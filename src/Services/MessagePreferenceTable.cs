@@ -146,7 +146,7 @@ namespace Evritra.Vantage.Installer.Services
                 {
                     using (var cmd =
                         new SQLiteCommand($"UPDATE {TableName} " +
-                            $"SET IsEnabled= @isEnabled WHERE AppID= @appId AND PreferenceType = @prefType"))
+                            $"SET IsEnabled= @isEnabled WHERE AppID COLLATE nocase = @appId AND PreferenceType COLLATE nocase = @prefType"))
                     {
                         cmd.Parameters.Add(new SQLiteParameter("@isEnabled", item.IsEnabled));
                         cmd.Parameters.Add(new SQLiteParameter("@appId", item.AppId));

@@ -22,9 +22,9 @@ namespace Evritra.Vantage.Installer.Services
     {
         public static void SetMessagingPreference(MessagingPreferenceSetRequest request)
         {
-            // Rejects a null request, an empty AppId or an empty category list before any file or
-            // registry access.
-            if (request == null || string.IsNullOrEmpty(request.AppId) || !request.CategoryList.Any())
+            // Rejects a null request, an empty AppId or a missing or empty category list before any
+            // file or registry access.
+            if (request == null || string.IsNullOrEmpty(request.AppId) || request.CategoryList == null || !request.CategoryList.Any())
             {
                 Logger.Info("SetMessagingPreference Invalid request");
                 return;
