@@ -16,13 +16,13 @@ namespace Evritra.Vantage.Installer.SQLite
                 {
                     GenericMessagingAddinDatabase.GetInstance().InitializeConnection();
 
-                    using (var query1 = new SQLiteCommand(
-                        $@"UPDATE WebAppNotification SET 
+                    using (var command = new SQLiteCommand(
+                        @"UPDATE WebAppNotification SET 
                                   TimeStamp = CAST(CAST(TimeStamp AS INTEGER) * 1000 AS TEXT), 
                                   LastUpdateTime = CAST(CAST(LastUpdateTime AS INTEGER) * 1000 AS TEXT)")
                     )
                     {
-                        GenericMessagingAddinDatabase.GetInstance().ExecuteNonQuery(query1);
+                        GenericMessagingAddinDatabase.GetInstance().ExecuteNonQuery(command);
                         LogUtil.Logger.Info("Message time migration from second to millisecond completed successfully.");
                     }
                     GenericMessagingAddinDatabase.GetInstance().CloseConnection();
