@@ -74,12 +74,11 @@ namespace Evritra.Vantage.Installer.Services
                     {
                         return UpdatePreference(item);
                     }
-                    string preferenceType = item.Type;
                     using (var cmd = new SQLiteCommand($"INSERT INTO {TableName} (AppID,PreferenceType,IsEnabled) " +
                         $"values(@appId,@prefType,@isEnabled)"))
                     {
                         cmd.Parameters.Add(new SQLiteParameter("@appId", item.AppId));
-                        cmd.Parameters.Add(new SQLiteParameter("@prefType", preferenceType));
+                        cmd.Parameters.Add(new SQLiteParameter("@prefType", item.Type));
                         cmd.Parameters.Add(new SQLiteParameter("@isEnabled", item.IsEnabled));
                         MessagingDatabase.GetInstance().ExecuteNonQuery(cmd);
                     }

@@ -113,7 +113,7 @@ namespace Evritra.Vantage.Installer.Services
                 Logger.Warn($"Exception while GetCategoryByAppFromConfigAsync. ErrMsg: {ex.Message}");
             }
 
-            return categories.ToList();
+            return categories;
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace GenericMessagingAddin.Services.Repositories.SQLite
         private string GetPathToDatabaseDir()
         {
             return Path.Combine(
-                System.Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                 "Evritra", "Vantage", "AddinData", "GenericMessagingAddin", "db");
         }
     }
