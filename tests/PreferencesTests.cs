@@ -72,7 +72,7 @@ namespace Evritra.Vantage.Installer.Tests
             PreferencesManager.SetMessagingPreference(request);
             TestData.WriteConfig("trust", alter: doc => doc.DocumentElement.FirstChild.LastChild.Attributes["id"].Value = "extra");
             PreferencesManager.SetMessagingPreference(request);
-            File.Delete(Path.Combine(TestData.AddinFolder, "Msgs", "Digest", "config.xml"));
+            File.Delete(TestData.Config);
             PreferencesManager.SetMessagingPreference(request);
 
             Assert.Empty(Rows("trust"));

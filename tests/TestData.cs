@@ -24,6 +24,8 @@ namespace Evritra.Vantage.Installer.Tests
 
         public static string Database => Path.Combine(AddinFolder, "db", "MessagingHistory.sqlite");
 
+        public static string Config => Path.Combine(AddinFolder, "Msgs", "Digest", "config.xml");
+
         [ModuleInitializer]
         internal static void UseFreshDataFolder()
         {
@@ -80,9 +82,8 @@ namespace Evritra.Vantage.Installer.Tests
                 }
             }
             alter?.Invoke(doc);
-            var path = Path.Combine(AddinFolder, "Msgs", "Digest", "config.xml");
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            doc.Save(path);
+            Directory.CreateDirectory(Path.GetDirectoryName(Config));
+            doc.Save(Config);
         }
 
         public static void SetPolicy(string appId, string name, int value)
